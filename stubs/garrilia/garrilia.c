@@ -1,0 +1,157 @@
+/*
+ * Plain stand-in of the vendor's native garrilia.dll (product checks, registration manager,
+ * news channels, analytics, vendor menus, web targets), so that IxveNo's callers run off Windows.
+ * It asks no server and sends nothing. Registration always refuses: no full version here.
+ * Built by IxveNo.csproj into libgarrilia.so, which Mono finds for DllImport("garrilia.dll").
+ * String arguments arrive as UTF-16; returned strings are malloc'd UTF-8, freed by
+ * ainet_FreeWideString / ainet_FreeString.
+ */
+#include <stdint.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+
+#define AINET_API_VERSION 2
+#define AINET_FALSE 0
+#define AINET_TRUE 1
+#define AINET_RESULT_NOTHING_TO_DO 2
+#define AINET_MENU_SEPERATOR 0
+
+typedef const uint16_t *wstr;
+
+typedef struct {
+  const char *id, *name, *description, *hint;
+  int settingsAllowed, enabled;
+} Channel;
+
+/* the channels a server would send */
+static Channel channels[] = {
+  { "news", "News", "News about this product", "Tells you of new versions and features", 1, 1 },
+  { "offers", "Offers", "Offers of the day", "Tells you of discounts on other products", 1, 0 },
+  { "tips", "Tips", "Tips and tricks", "Shows a hint on how to use the product now and then", 1, 1 },
+};
+static const int channelCount = sizeof(channels) / sizeof(channels[0]);
+
+/* UTF-16 (with surrogate pairs) to malloc'd UTF-8 */
+static char *utf8(wstr s)
+{
+  size_t n = 0, o = 0;
+  char *out;
+
+  if (!s)
+    return NULL;
+  while (s[n])
+    n++;
+  out = malloc(n * 3 + 1);
+  for (size_t i = 0; i < n; i++) {
+    uint32_t c = s[i];
+    if (c >= 0xD800 && c < 0xDC00 && s[i + 1] >= 0xDC00 && s[i + 1] < 0xE000)
+      c = 0x10000 + ((c - 0xD800) << 10) + (s[++i] - 0xDC00);
+    if (c < 0x80) {
+      out[o++] = (char)c;
+    } else if (c < 0x800) {
+      out[o++] = (char)(0xC0 | c >> 6);
+      out[o++] = (char)(0x80 | (c & 0x3F));
+    } else if (c < 0x10000) {
+      out[o++] = (char)(0xE0 | c >> 12);
+      out[o++] = (char)(0x80 | ((c >> 6) & 0x3F));
+      out[o++] = (char)(0x80 | (c & 0x3F));
+    } else {
+      out[o++] = (char)(0xF0 | c >> 18);
+      out[o++] = (char)(0x80 | ((c >> 12) & 0x3F));
+      out[o++] = (char)(0x80 | ((c >> 6) & 0x3F));
+      out[o++] = (char)(0x80 | (c & 0x3F));
+    }
+  }
+  out[o] = 0;
+  return out;
+}
+
+static Channel *findChannel(wstr sID)
+{
+  char *id = utf8(sID);
+  Channel *found = NULL;
+
+  for (int i = 0; i < channelCount && id && !found; i++)
+    if (strcmp(channels[i].id, id) == 0)
+      found = &channels[i];
+  free(id);
+  return found;
+}
+
+static char *copy(const char *s)
+{
+  return s ? strdup(s) : NULL;
+}
+
+int ainet_Init(int nVersion) { return nVersion == AINET_API_VERSION ? AINET_TRUE : AINET_FALSE; }
+void ainet_SetOption(int nOption, int bActivate) { (void)nOption; (void)bActivate; }
+void ainet_SetBaseFolder(wstr s) { (void)s; }
+void ainet_SetProductID(wstr s) { (void)s; }
+void ainet_SetProductVersion(wstr s) { (void)s; }
+void ainet_SetProductName(wstr s) { (void)s; }
+void ainet_SetProductLang(wstr s) { (void)s; }
+void ainet_SetRegistryKey(uintptr_t hBaseKey, wstr s) { (void)hBaseKey; (void)s; }
+void ainet_SetUserRegistryKey(uintptr_t hBaseKey, wstr s) { (void)hBaseKey; (void)s; }
+void ainet_SetRegisterRegistryKey(uintptr_t hBaseKey, wstr s) { (void)hBaseKey; (void)s; }
+void ainet_SetSystemRegistryKey(uintptr_t hBaseKey, wstr s) { (void)hBaseKey; (void)s; }
+void ainet_Shutdown(void *hParentWnd) { (void)hParentWnd; }
+void ainet_Destroy(void) { }
+
+/* no server to ask */
+int ainet_StartAllChecks(void *hParentWnd) { (void)hParentWnd; return AINET_RESULT_NOTHING_TO_DO; }
+
+/* the licence check stays in force: always refused, never full version */
+int ainet_InitRegistrationManager(wstr sSecret, wstr sKeyVersion, wstr sKeyID, wstr sVal1, wstr sVal2, wstr sVal3)
+{
+  (void)sSecret; (void)sKeyVersion; (void)sKeyID; (void)sVal1; (void)sVal2; (void)sVal3;
+  return AINET_FALSE;
+}
+int ainet_RegistrationManagerIsFullVersion(void) { return AINET_FALSE; }
+
+/* vendor menus have no items */
+int ainet_GetMenuItemsCount(int menu) { (void)menu; return 0; }
+int ainet_GetMenuItemsID(int menu, int nIndex) { (void)menu; (void)nIndex; return AINET_MENU_SEPERATOR; }
+char *ainet_GetMenuItemsText(int menu, int nIndex) { (void)menu; (void)nIndex; return NULL; }
+char *ainet_GetMenuItemsImage(int menu, int nIndex) { (void)menu; (void)nIndex; return NULL; }
+int ainet_ProcessMenuItem(void *hParentWnd, int nID) { (void)hParentWnd; (void)nID; return AINET_MENU_SEPERATOR; }
+
+char *ainet_GetProductDisplayVersion(wstr sVersion) { return utf8(sVersion); }
+void ainet_FreeString(void *sBuffer) { free(sBuffer); }
+void ainet_FreeWideString(void *sBuffer) { free(sBuffer); }
+
+int ainet_ChannelsGetCount(void) { return channelCount; }
+
+char *ainet_ChannelsGetID(int nIndex)
+{
+  return nIndex >= 0 && nIndex < channelCount ? copy(channels[nIndex].id) : NULL;
+}
+
+char *ainet_ChannelsGetName(wstr sID) { Channel *c = findChannel(sID); return c ? copy(c->name) : NULL; }
+char *ainet_ChannelsGetDescription(wstr sID) { Channel *c = findChannel(sID); return c ? copy(c->description) : NULL; }
+char *ainet_ChannelsGetHint(wstr sID) { Channel *c = findChannel(sID); return c ? copy(c->hint) : NULL; }
+int ainet_ChannelsSettingsAllowed(wstr sID) { Channel *c = findChannel(sID); return c ? c->settingsAllowed : AINET_FALSE; }
+int ainet_ChannelsGetEnabled(wstr sID) { Channel *c = findChannel(sID); return c ? c->enabled : AINET_FALSE; }
+
+void ainet_ChannelsEnable(wstr sID, int bEnable)
+{
+  Channel *c = findChannel(sID);
+  if (c)
+    c->enabled = bEnable ? AINET_TRUE : AINET_FALSE;
+}
+
+/* opens no browser */
+int ainet_OpenWebTargetInBrowser(wstr sTarget)
+{
+  char *target = utf8(sTarget);
+  fprintf(stderr, "garrilia stand-in: open web target '%s'\n", target ? target : "");
+  free(target);
+  return AINET_TRUE;
+}
+
+/* analytics send nothing */
+int ainet_InitAnalyticsManager(void) { return AINET_TRUE; }
+int ainet_AnalyticsManagerStartFeature(wstr sID) { (void)sID; return AINET_TRUE; }
+int ainet_AnalyticsManagerEndFeature(wstr sID) { (void)sID; return AINET_TRUE; }
+int ainet_AnalyticsManagerAddFeature(wstr sID, int nDurationSeconds) { (void)sID; (void)nDurationSeconds; return AINET_TRUE; }
+int ainet_AnalyticsManagerAddInfo(wstr sID, wstr sValue) { (void)sID; (void)sValue; return AINET_TRUE; }
