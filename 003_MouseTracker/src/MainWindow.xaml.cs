@@ -384,7 +384,7 @@ namespace MouseTracker
 			// restored there.
 			if (Math.Abs(Left) < 5000)
 				Settings.Left = (int)this.Left;
-			if (Math.Abs(Left) < 5000)
+			if (Math.Abs(Top) < 5000)
 				Settings.Top = (int)this.Top;
 
 			Settings.Save();
