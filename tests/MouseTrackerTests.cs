@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using LangID2.Interop;
 using Microsoft.Win32;
 using MouseTracker;
@@ -44,7 +46,7 @@ namespace Tests
       defaults.Text1 = "Eins";
       defaults.Text2 = "Zwei";
       defaults.Text3 = "Drei";
-      defaults.Monitor = new Monitor(15.6);
+      defaults.Monitor = new MouseTracker.Monitor(15.6);
       defaults.Measurement = Settings.Measure.Imperial;
       defaults.InStartUp = true;
       defaults.Save();
@@ -65,6 +67,23 @@ namespace Tests
       loaded.InStartUp = false;
       loaded.Save();
       Assert.False(new Settings().InStartUp);
+    }
+
+    [Fact]
+    public void SettingsLanguageDefaultsToUICulture()
+    {
+      CultureInfo culture = Thread.CurrentThread.CurrentUICulture;
+      try
+      {
+        Thread.CurrentThread.CurrentUICulture = new CultureInfo("de-AT");
+        Assert.Equal("de-AT", new Settings().LanguageID.FullID);
+        Thread.CurrentThread.CurrentUICulture = CultureInfo.InvariantCulture;
+        Assert.Equal("en-US", new Settings().LanguageID.FullID);
+      }
+      finally
+      {
+        Thread.CurrentThread.CurrentUICulture = culture;
+      }
     }
 
     [Fact]

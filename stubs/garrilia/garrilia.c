@@ -32,44 +32,25 @@ static Channel channels[] = {
 };
 static const int channelCount = sizeof(channels) / sizeof(channels[0]);
 
-/* UTF-16 (with surrogate pairs) to malloc'd UTF-8 */
-static char *utf8(wstr s)
+/* UTF-16 to malloc'd text: IDs and versions are ASCII, any other character becomes '?' */
+static char *narrow(wstr s)
 {
-  size_t n = 0, o = 0;
+  size_t n = 0;
   char *out;
 
   if (!s)
     return NULL;
   while (s[n])
     n++;
-  out = malloc(n * 3 + 1);
-  for (size_t i = 0; i < n; i++) {
-    uint32_t c = s[i];
-    if (c >= 0xD800 && c < 0xDC00 && s[i + 1] >= 0xDC00 && s[i + 1] < 0xE000)
-      c = 0x10000 + ((c - 0xD800) << 10) + (s[++i] - 0xDC00);
-    if (c < 0x80) {
-      out[o++] = (char)c;
-    } else if (c < 0x800) {
-      out[o++] = (char)(0xC0 | c >> 6);
-      out[o++] = (char)(0x80 | (c & 0x3F));
-    } else if (c < 0x10000) {
-      out[o++] = (char)(0xE0 | c >> 12);
-      out[o++] = (char)(0x80 | ((c >> 6) & 0x3F));
-      out[o++] = (char)(0x80 | (c & 0x3F));
-    } else {
-      out[o++] = (char)(0xF0 | c >> 18);
-      out[o++] = (char)(0x80 | ((c >> 12) & 0x3F));
-      out[o++] = (char)(0x80 | ((c >> 6) & 0x3F));
-      out[o++] = (char)(0x80 | (c & 0x3F));
-    }
-  }
-  out[o] = 0;
+  out = malloc(n + 1);
+  for (size_t i = 0; i <= n; i++)
+    out[i] = s[i] < 0x80 ? (char)s[i] : '?';
   return out;
 }
 
 static Channel *findChannel(wstr sID)
 {
-  char *id = utf8(sID);
+  char *id = narrow(sID);
   Channel *found = NULL;
 
   for (int i = 0; i < channelCount && id && !found; i++)
@@ -116,7 +97,7 @@ char *ainet_GetMenuItemsText(int menu, int nIndex) { (void)menu; (void)nIndex; r
 char *ainet_GetMenuItemsImage(int menu, int nIndex) { (void)menu; (void)nIndex; return NULL; }
 int ainet_ProcessMenuItem(void *hParentWnd, int nID) { (void)hParentWnd; (void)nID; return AINET_MENU_SEPERATOR; }
 
-char *ainet_GetProductDisplayVersion(wstr sVersion) { return utf8(sVersion); }
+char *ainet_GetProductDisplayVersion(wstr sVersion) { return narrow(sVersion); }
 void ainet_FreeString(void *sBuffer) { free(sBuffer); }
 void ainet_FreeWideString(void *sBuffer) { free(sBuffer); }
 
@@ -143,7 +124,7 @@ void ainet_ChannelsEnable(wstr sID, int bEnable)
 /* opens no browser */
 int ainet_OpenWebTargetInBrowser(wstr sTarget)
 {
-  char *target = utf8(sTarget);
+  char *target = narrow(sTarget);
   fprintf(stderr, "garrilia stand-in: open web target '%s'\n", target ? target : "");
   free(target);
   return AINET_TRUE;
