@@ -26,7 +26,7 @@ namespace MouseTracker
 		/// </summary>
 		public SortedDictionary<DateTime, double> Legend { get; private set; }
 
-		protected static string FileName
+		private static string FileName
 		{
 			get
 			{
