@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using LangID2.Interop;
 using Microsoft.Win32;
 using MouseTracker;
@@ -33,6 +31,7 @@ namespace Tests
     public void SettingsSurviveSave()
     {
       Settings defaults = new Settings();
+      Assert.Equal("en-US", defaults.LanguageID.FullID);
       Assert.Equal("Default", defaults.Design);
       Assert.Equal(22, defaults.Monitor.Value);
       Assert.Equal(Settings.Measure.Metric, defaults.Measurement);
@@ -67,23 +66,6 @@ namespace Tests
       loaded.InStartUp = false;
       loaded.Save();
       Assert.False(new Settings().InStartUp);
-    }
-
-    [Fact]
-    public void SettingsLanguageDefaultsToUICulture()
-    {
-      CultureInfo culture = Thread.CurrentThread.CurrentUICulture;
-      try
-      {
-        Thread.CurrentThread.CurrentUICulture = new CultureInfo("de-AT");
-        Assert.Equal("de-AT", new Settings().LanguageID.FullID);
-        Thread.CurrentThread.CurrentUICulture = CultureInfo.InvariantCulture;
-        Assert.Equal("en-US", new Settings().LanguageID.FullID);
-      }
-      finally
-      {
-        Thread.CurrentThread.CurrentUICulture = culture;
-      }
     }
 
     [Fact]

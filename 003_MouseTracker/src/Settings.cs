@@ -41,11 +41,9 @@ namespace MouseTracker
 		/// </summary>
 		public Settings()
 		{
-			string culture = CultureInfo.CurrentUICulture.Name;
-
 			using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Codeman.WindowsRegistryKey))
 			{
-				LanguageID = new LanguageID((string)key.GetValue("LanguageID", string.IsNullOrEmpty(culture) ? "en-US" : culture));
+				LanguageID = new LanguageID((string)key.GetValue("LanguageID", "en-US"));
 				Left = (int)key.GetValue("Left", 0);
 				Top = (int)key.GetValue("Top", 0);
 				AlwaysOnTop = (int)key.GetValue("AlwaysOnTop", 0) != 0;
