@@ -1,10 +1,10 @@
 /*
  * Plain stand-in of the vendor's native garrilia.dll (product checks, registration manager,
- * news channels, analytics, vendor menus, web targets), so that IxveNo's callers run off Windows.
+ * news channels, analytics, web targets), so that IxveNo's callers run off Windows.
  * It asks no server and sends nothing. Registration always refuses: no full version here.
  * Built by IxveNo.csproj into libgarrilia.so, which Mono finds for DllImport("garrilia.dll").
  * String arguments arrive as UTF-16; returned strings are malloc'd UTF-8, freed by
- * ainet_FreeWideString / ainet_FreeString.
+ * ainet_FreeWideString.
  */
 #include <stdint.h>
 #include <stdio.h>
@@ -15,20 +15,19 @@
 #define AINET_FALSE 0
 #define AINET_TRUE 1
 #define AINET_RESULT_NOTHING_TO_DO 2
-#define AINET_MENU_SEPERATOR 0
 
 typedef const uint16_t *wstr;
 
 typedef struct {
-  const char *id, *name, *description, *hint;
+  const char *id, *description, *hint;
   int settingsAllowed, enabled;
 } Channel;
 
 /* the channels a server would send */
 static Channel channels[] = {
-  { "news", "News", "News about this product", "Tells you of new versions and features", 1, 1 },
-  { "offers", "Offers", "Offers of the day", "Tells you of discounts on other products", 1, 0 },
-  { "tips", "Tips", "Tips and tricks", "Shows a hint on how to use the product now and then", 1, 1 },
+  { "news", "News about this product", "Tells you of new versions and features", 1, 1 },
+  { "offers", "Offers of the day", "Tells you of discounts on other products", 1, 0 },
+  { "tips", "Tips and tricks", "Shows a hint on how to use the product now and then", 1, 1 },
 };
 static const int channelCount = sizeof(channels) / sizeof(channels[0]);
 
@@ -66,7 +65,6 @@ static char *copy(const char *s)
 }
 
 int ainet_Init(int nVersion) { return nVersion == AINET_API_VERSION ? AINET_TRUE : AINET_FALSE; }
-void ainet_SetOption(int nOption, int bActivate) { (void)nOption; (void)bActivate; }
 void ainet_SetBaseFolder(wstr s) { (void)s; }
 void ainet_SetProductID(wstr s) { (void)s; }
 void ainet_SetProductVersion(wstr s) { (void)s; }
@@ -76,29 +74,18 @@ void ainet_SetRegistryKey(uintptr_t hBaseKey, wstr s) { (void)hBaseKey; (void)s;
 void ainet_SetUserRegistryKey(uintptr_t hBaseKey, wstr s) { (void)hBaseKey; (void)s; }
 void ainet_SetRegisterRegistryKey(uintptr_t hBaseKey, wstr s) { (void)hBaseKey; (void)s; }
 void ainet_SetSystemRegistryKey(uintptr_t hBaseKey, wstr s) { (void)hBaseKey; (void)s; }
-void ainet_Shutdown(void *hParentWnd) { (void)hParentWnd; }
 void ainet_Destroy(void) { }
 
 /* no server to ask */
 int ainet_StartAllChecks(void *hParentWnd) { (void)hParentWnd; return AINET_RESULT_NOTHING_TO_DO; }
 
-/* the licence check stays in force: always refused, never full version */
+/* the licence check stays in force: always refused */
 int ainet_InitRegistrationManager(wstr sSecret, wstr sKeyVersion, wstr sKeyID, wstr sVal1, wstr sVal2, wstr sVal3)
 {
   (void)sSecret; (void)sKeyVersion; (void)sKeyID; (void)sVal1; (void)sVal2; (void)sVal3;
   return AINET_FALSE;
 }
-int ainet_RegistrationManagerIsFullVersion(void) { return AINET_FALSE; }
 
-/* vendor menus have no items */
-int ainet_GetMenuItemsCount(int menu) { (void)menu; return 0; }
-int ainet_GetMenuItemsID(int menu, int nIndex) { (void)menu; (void)nIndex; return AINET_MENU_SEPERATOR; }
-char *ainet_GetMenuItemsText(int menu, int nIndex) { (void)menu; (void)nIndex; return NULL; }
-char *ainet_GetMenuItemsImage(int menu, int nIndex) { (void)menu; (void)nIndex; return NULL; }
-int ainet_ProcessMenuItem(void *hParentWnd, int nID) { (void)hParentWnd; (void)nID; return AINET_MENU_SEPERATOR; }
-
-char *ainet_GetProductDisplayVersion(wstr sVersion) { return narrow(sVersion); }
-void ainet_FreeString(void *sBuffer) { free(sBuffer); }
 void ainet_FreeWideString(void *sBuffer) { free(sBuffer); }
 
 int ainet_ChannelsGetCount(void) { return channelCount; }
@@ -108,7 +95,6 @@ char *ainet_ChannelsGetID(int nIndex)
   return nIndex >= 0 && nIndex < channelCount ? copy(channels[nIndex].id) : NULL;
 }
 
-char *ainet_ChannelsGetName(wstr sID) { Channel *c = findChannel(sID); return c ? copy(c->name) : NULL; }
 char *ainet_ChannelsGetDescription(wstr sID) { Channel *c = findChannel(sID); return c ? copy(c->description) : NULL; }
 char *ainet_ChannelsGetHint(wstr sID) { Channel *c = findChannel(sID); return c ? copy(c->hint) : NULL; }
 int ainet_ChannelsSettingsAllowed(wstr sID) { Channel *c = findChannel(sID); return c ? c->settingsAllowed : AINET_FALSE; }
