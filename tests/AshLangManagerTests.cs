@@ -1,5 +1,7 @@
 using System;
+using System.ComponentModel;
 using System.IO;
+using System.Runtime.CompilerServices;
 using Ash_Lang2;
 using Ash_Lang2.Interop;
 using LangID2.Interop;
@@ -72,11 +74,34 @@ namespace Tests
         Assert.Throws<Exception>(() => AshLangManager.CurrentLanguage = new LanguageID(""));
         Assert.Equal(2, raised);
         Assert.Equal("de-DE", AshLangManager.CurrentLanguage.FullID);
+
+        // Translation items that nothing holds any more are freed and no longer notified.
+        int notified = 0;
+        INotifyPropertyChanged kept = addTranslationItems(100, () => notified++);
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
+        GC.Collect();
+        AshLangManager.CurrentLanguage = new LanguageID("en-US");
+        Assert.Equal(1, notified);
+        GC.KeepAlive(kept);
       }
       finally
       {
         AshLangManager.LanguageChanged -= handler;
       }
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private static INotifyPropertyChanged addTranslationItems(int dropped, Action notified)
+    {
+      Type type = typeof(_Extension).Assembly.GetType("Ash_Lang2.Interop.TranslationItem");
+      INotifyPropertyChanged item = null;
+      for (int i = 0; i <= dropped; i++)
+      {
+        item = (INotifyPropertyChanged)Activator.CreateInstance(type, "Sw.total", "Total:");
+        item.PropertyChanged += (s, e) => notified();
+      }
+      return item;
     }
 
     [Fact]

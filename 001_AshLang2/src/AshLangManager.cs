@@ -132,10 +132,12 @@ namespace Ash_Lang2
           throw new Exception("failed call to AshLangManager.CurrentLanguage to language: " + sID);
         }
 
-        // Handlers receive a null sender because the manager is static.
-        if(eventListeners != null)
+        // Handlers receive a null sender because the manager is static. The field is read once,
+        // so a handler removed meanwhile on another thread cannot leave it null here.
+        EventHandler listeners = eventListeners;
+        if(listeners != null)
         {
-          eventListeners(null, EventArgs.Empty);
+          listeners(null, EventArgs.Empty);
         }
       }
     }

@@ -21,8 +21,10 @@ namespace Ash_Lang2.Interop
 		{
 			this.key = key;
 			this.value = value;
-			// Kept in a field so the destructor removes the same delegate that was added.
-			languageChangedHandler = new EventHandler(AshLangManager_LanguageChanged);
+			// Kept in a field so the destructor removes the same delegate that was added. It holds
+			// the item only weakly, so the static event does not keep the item alive.
+			WeakReference item = new WeakReference(this);
+			languageChangedHandler = (sender, e) => (item.Target as TranslationItem)?.AshLangManager_LanguageChanged(sender, e);
 			AshLangManager.LanguageChanged += languageChangedHandler;
 		}
 
