@@ -289,6 +289,7 @@ namespace MouseTracker
 			Point curMousePos = MouseUtilities.GetMousePos();
 			this.Left = curMousePos.X - MoveOffset.X;
 			this.Top = curMousePos.Y - MoveOffset.Y;
+			LastMousePos = curMousePos;
 
 			this.updateWindowPosition = true;
 			

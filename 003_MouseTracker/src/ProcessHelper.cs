@@ -51,11 +51,12 @@ namespace MouseTracker
 		public static bool FindAndKillProcess(string name)
 		{
 			// Prefix matching means any process whose name begins with the text is killed, except
-			// this process.
+			// this process; one that may not be ended or has already exited is skipped.
 			foreach (Process p in Process.GetProcesses())
 				if (p.Id != Process.GetCurrentProcess().Id)
 					if (p.ProcessName.StartsWith(name))
-						p.Kill();
+						try { p.Kill(); }
+						catch { }
 
 			return false;
 		}
@@ -73,7 +74,8 @@ namespace MouseTracker
 			Process process = new Process();
 			process.StartInfo = processStartInfo;
 
-			return process.Start();
+			using (process)
+				return process.Start();
 		}
 		#endregion
 

@@ -177,9 +177,13 @@ namespace MouseTracker {
         }
 
         protected void save(Settings settings) {
-            settings.Monitor = MonitorCombobox.SelectedItem as Monitor;
-            settings.LanguageID = (LanguageCombobox.SelectedItem as CultureItem).LanguageID;
-            settings.Design = (DesignComboBox.SelectedItem as DesignItem).Filename;
+            // A stored monitor, language or design that load found no entry for stays as it is.
+            if (MonitorCombobox.SelectedItem != null)
+                settings.Monitor = MonitorCombobox.SelectedItem as Monitor;
+            if (LanguageCombobox.SelectedItem != null)
+                settings.LanguageID = (LanguageCombobox.SelectedItem as CultureItem).LanguageID;
+            if (DesignComboBox.SelectedItem != null)
+                settings.Design = (DesignComboBox.SelectedItem as DesignItem).Filename;
             settings.Text1 = Text1TextBox.Text;
             settings.Text2 = Text2TextBox.Text;
             settings.Text3 = Text3TextBox.Text;
