@@ -9,8 +9,8 @@ namespace IxveNo
     public const int AINET_API_VERSION = 2;
     
     //custom types
-    public const int AINET_FALSE = unchecked ((int)0x00000000);
-    public const int AINET_TRUE = unchecked ((int)0x00000001);
+    public const int AINET_FALSE = 0x00000000;
+    public const int AINET_TRUE = 0x00000001;
     
     //options
     public const int AINET_OP_USE_SETTINGS_DIALOG = 1;
@@ -308,7 +308,7 @@ namespace IxveNo
     {
       int setting = IxveNo2.ainet_ChannelsSettingsAllowed(id);
       // Any nonzero native value counts as allowed, not just AINET_TRUE.
-      return setting != 0;
+      return setting != IxveNo2.AINET_FALSE;
     }
     
     static public String ChannelsGetHint(string id)
@@ -325,13 +325,13 @@ namespace IxveNo
     {
       int setting = IxveNo2.ainet_ChannelsGetEnabled(id);
       // Any nonzero native value counts as enabled.
-      return setting != 0;
+      return setting != IxveNo2.AINET_FALSE;
     }
     
     static public void ChannelsEnable(string id, bool enabled)
     {
       // Maps the bool to AINET_TRUE (1) or AINET_FALSE (0) as the native flag.
-      IxveNo2.ainet_ChannelsEnable(id,enabled ? 1: 0);
+      IxveNo2.ainet_ChannelsEnable(id,enabled ? IxveNo2.AINET_TRUE : IxveNo2.AINET_FALSE);
     }
     
     static public bool OpenWebTargetInBrowser (string target)
