@@ -8,19 +8,6 @@ namespace Ash_Lang2
 {
   public class AshLangManager
   {
-    /// <summary>
-    /// Indicates that a function has failed
-    /// with a general cause.
-    /// Use GetLastError() to determine the cause.
-    /// </summary>
-    readonly static int ASH_LANG2_FAILED = -1;
-
-    /// <summary>
-    /// Indicates that a function has performed its
-    /// intended purpose. Also indicates successful initialization.
-    /// </summary>
-    readonly static int ASH_LANG2_OK = 0;
-
     private const string DllName = "ash_lang2.dll";
 
     [DllImport(DllName)]
@@ -127,7 +114,7 @@ namespace Ash_Lang2
         // exception is thrown and no event is raised.
         int err = ASH_LANG2_setCurrentLanguage(sID);
 
-        if(err != ASH_LANG2_OK)
+        if(err != Types.ASH_LANG2_OK)
         {
           throw new Exception("failed call to AshLangManager.CurrentLanguage to language: " + sID);
         }
