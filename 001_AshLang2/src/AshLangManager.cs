@@ -103,9 +103,7 @@ namespace Ash_Lang2
     {
       get
       {
-        String sTmp = Utils.getStringFromIntPtr(ASH_LANG2_getCurrentLanguage());
-        LanguageID id = new LanguageID(sTmp);
-        return id;
+        return new LanguageID(Utils.getStringFromIntPtr(ASH_LANG2_getCurrentLanguage()));
       }
       set
       {
@@ -136,9 +134,7 @@ namespace Ash_Lang2
 
     public static LanguageID GetLanguage(String sAppID, int nIndex)
     {
-      String sID = Utils.getStringFromIntPtr(ASH_LANG2_getLanguage(sAppID, nIndex));
-      LanguageID id = new LanguageID(sID);
-      return id;
+      return new LanguageID(Utils.getStringFromIntPtr(ASH_LANG2_getLanguage(sAppID, nIndex)));
     }
 
     public static LanguageFile GetLanguageFile(String sAppID, int nIndex)

@@ -48,8 +48,7 @@ namespace Ash_Lang2.Interop
         // every read.
         if (languageID is null)
         {
-          String p = Utils.getStringFromIntPtr(ASH_LANG2_FILE_getLanguageID(instance));
-          languageID = new LanguageID(p);
+          languageID = new LanguageID(Utils.getStringFromIntPtr(ASH_LANG2_FILE_getLanguageID(instance)));
         }
 
         return languageID;
