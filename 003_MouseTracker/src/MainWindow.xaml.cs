@@ -64,8 +64,6 @@ namespace MouseTracker
 			notifyIcon.BalloonTipText = Ash_Lang2.AshLangManager._("MouseTracer.MainWindow.BalloonTipText", "The app has been minimized. Click the tray icon to show.");
 			notifyIcon.Text = (Codeman.ApplicationName.Replace("Pelmerel", null)).Trim();
 
-			System.Windows.Forms.NotifyIcon notifyIcon2 = new System.Windows.Forms.NotifyIcon();
-
 			Stream resource = Application.GetResourceStream(new Uri("pack://application:,,,/MouseTracker;component/Resources/ico_MouseTracer.ico")).Stream;
 
 			notifyIcon.Icon = new System.Drawing.Icon(resource);
@@ -145,7 +143,6 @@ namespace MouseTracker
 					Brush brush = new SolidColorBrush(col);
 
 					this.TotalTextLabel.Foreground = brush;
-					this.TotalTextLabel.Foreground = brush;
 					this.TodayTextLabel.Foreground = brush;
 					this.SpeedTextLabel.Foreground = brush;
 
@@ -213,8 +210,8 @@ namespace MouseTracker
 			double cornerDistance = Math.Sqrt(screenWidth * screenWidth + screenHeight * screenHeight); // in Pixel
 			double cornerDistanceInMeter = cornerDistance / (Settings.Monitor.Value * 2.54);
 
-			double xlen = (double)curMousePos.X - (double)LastMousePos.X;
-			double ylen = (double)curMousePos.Y - (double)LastMousePos.Y;
+			double xlen = curMousePos.X - LastMousePos.X;
+			double ylen = curMousePos.Y - LastMousePos.Y;
 			double moveLen = Math.Sqrt((xlen * xlen) + (ylen * ylen));
 			// The timer ticks every 100 ms, so moveLen * 10 is pixels per second; dividing by
 			// pixels-per-unit and multiplying by 0.036 gives the shown km/h value.

@@ -127,7 +127,6 @@ namespace MouseTracker {
         /// as it is.
         /// </summary>
         protected void updateDesigns() {
-            String root = Application.Current.StartupUri.AbsolutePath;
             DesignItem sel = (DesignComboBox.SelectedItem as DesignItem);
             if (sel == null)
                 return;
