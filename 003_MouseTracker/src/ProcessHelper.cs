@@ -14,8 +14,7 @@ namespace MouseTracker
 		{
 			foreach (Process p in Process.GetProcesses())
 				if (p.ProcessName.StartsWith(name))
-					try { return p; }
-					catch { }
+					return p;
 			return null;
 
 
@@ -34,8 +33,7 @@ namespace MouseTracker
 			List<Process> processes = new List<Process>();
 			foreach (Process p in Process.GetProcesses())
 				if (p.ProcessName.StartsWith(name) && !p.ProcessName.Contains(".vshost"))
-					try { processes.Add(p); }
-					catch { }
+					processes.Add(p);
 
 			return processes;
 		}
