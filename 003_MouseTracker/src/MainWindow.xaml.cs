@@ -306,12 +306,12 @@ namespace MouseTracker
 				updateValues();
 		}
 
-		private void Button_Click(object sender, RoutedEventArgs e)
+		private void CloseButton_Click(object sender, RoutedEventArgs e)
 		{
 			Application.Current.Shutdown();
 		}
 
-		private void Button_Click_1(object sender, RoutedEventArgs e)
+		private void SettingsButton_Click(object sender, RoutedEventArgs e)
 		{
 			SettingsWindow settingsWindow = new SettingsWindow();
 
@@ -436,7 +436,7 @@ namespace MouseTracker
 			this.CheckTrayIcon();
 		}
 
-		private void Button_Click_2(object sender, RoutedEventArgs e)
+		private void MinimizeButton_Click(object sender, RoutedEventArgs e)
 		{
 			this.WindowState = System.Windows.WindowState.Minimized;
 		}

@@ -111,14 +111,14 @@ namespace MouseTracker {
         /// <summary>
         /// Setting DialogResult on a modal window closes it, and ShowDialog then returns false.
         /// </summary>
-        private void Button_Click(object sender, RoutedEventArgs e) {
+        private void AbortButton_Click(object sender, RoutedEventArgs e) {
             this.DialogResult = false;
         }
 
         /// <summary>
         /// Closes the dialog, and ShowDialog then returns true, which triggers save.
         /// </summary>
-        private void Button_Click_1(object sender, RoutedEventArgs e) {
+        private void OkButton_Click(object sender, RoutedEventArgs e) {
             this.DialogResult = true;
         }
 
