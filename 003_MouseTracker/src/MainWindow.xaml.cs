@@ -208,14 +208,14 @@ namespace MouseTracker
 			// Pixel length of the primary screen diagonal, compared with the configured monitor
 			// size to turn pixels into real length.
 			double cornerDistance = Math.Sqrt(screenWidth * screenWidth + screenHeight * screenHeight); // in Pixel
-			double cornerDistanceInMeter = cornerDistance / (Settings.Monitor.Value * 2.54);
+			double pixelsPerCentimeter = cornerDistance / (Settings.Monitor.Value * 2.54);
 
 			double xlen = curMousePos.X - LastMousePos.X;
 			double ylen = curMousePos.Y - LastMousePos.Y;
 			double moveLen = Math.Sqrt((xlen * xlen) + (ylen * ylen));
 			// The timer ticks every 100 ms, so moveLen * 10 is pixels per second; dividing by
 			// pixels-per-unit and multiplying by 0.036 gives the shown km/h value.
-			double speed = (moveLen * 10) / cornerDistanceInMeter * 0.036; // amount * cornerWidthMeter * factor = km/h
+			double speed = (moveLen * 10) / pixelsPerCentimeter * 0.036; // cm per second * 0.036 = km/h
 
 			LastMousePos = curMousePos;
 

@@ -13,15 +13,15 @@ namespace MouseTracker
 			double cornerDistance = Math.Sqrt(screenWidth * screenWidth + screenHeight * screenHeight); // in Pixel
 			// Pixels per metre on the diagonal: the monitor size in inches times 0.0254 gives
 			// metres, e.g. 3000 px over a 0.5 m diagonal is 6000 px/m.
-			double cornerDistanceInMeter = cornerDistance / (currentMonitor.Value * 0.0254);
+			double pixelsPerMeter = cornerDistance / (currentMonitor.Value * 0.0254);
 
 			switch (measure)
 			{
 				case Settings.Measure.Imperial:
 					// 3.2808399 feet per metre.
-					return (distance / cornerDistanceInMeter) * 3.2808399;
+					return (distance / pixelsPerMeter) * 3.2808399;
 				case Settings.Measure.Metric:
-					return (distance / cornerDistanceInMeter);
+					return (distance / pixelsPerMeter);
 				default:
 					// Any measure other than Imperial or Metric throws, as in the two methods
 					// below.
@@ -35,15 +35,15 @@ namespace MouseTracker
 			double screenHeight = System.Windows.SystemParameters.PrimaryScreenHeight;
 
 			double cornerDistance = Math.Sqrt(screenWidth * screenWidth + screenHeight * screenHeight); // in Pixel
-			double cornerDistanceInMeter = cornerDistance / (currentMonitor.Value * 0.0254);
+			double pixelsPerMeter = cornerDistance / (currentMonitor.Value * 0.0254);
 
 			double value;
 			switch (measure)
 			{
 				case Settings.Measure.Imperial:
-					return string.Format(Ash_Lang2.AshLangManager._("MouseTracer.Utitlities.FeetDistance", "{0:0.00} ft"), (distance / cornerDistanceInMeter) * 3.2808399);
+					return string.Format(Ash_Lang2.AshLangManager._("MouseTracer.Utitlities.FeetDistance", "{0:0.00} ft"), (distance / pixelsPerMeter) * 3.2808399);
 				case Settings.Measure.Metric:
-					value = (distance / cornerDistanceInMeter);
+					value = (distance / pixelsPerMeter);
 					// Metric distances above 1000 m are shown in kilometres, smaller ones in
 					// metres.
 					if (value > 1000)
