@@ -283,7 +283,7 @@ namespace IxveNo
     /// first and then frees the native buffer, so p must not be used after this call. On Windows
     /// PtrToStringAuto reads UTF-16, which matches the wide free.
     /// </summary>
-    protected static string stringFormIntPtr (IntPtr p)
+    protected static string stringFromIntPtr (IntPtr p)
     {
       // The copy has to happen before the free, because the buffer is invalid once it is released.
       string str = Marshal.PtrToStringAuto (p);
@@ -301,7 +301,7 @@ namespace IxveNo
       // The native function is declared with the Ansi charset, but that setting only affects
       // string parameters. The returned pointer is still read as wide text and freed with the wide
       // free.
-      return stringFormIntPtr(IxveNo2.ainet_ChannelsGetID(index));
+      return stringFromIntPtr(IxveNo2.ainet_ChannelsGetID(index));
     }
     
     static public bool ChannelsSettingsAllowed(string id)
@@ -313,12 +313,12 @@ namespace IxveNo
     
     static public String ChannelsGetHint(string id)
     {
-      return stringFormIntPtr(IxveNo2.ainet_ChannelsGetHint(id));
+      return stringFromIntPtr(IxveNo2.ainet_ChannelsGetHint(id));
     }
     
     static public String ChannelsGetDescription(string id)
     {
-      return stringFormIntPtr(IxveNo2.ainet_ChannelsGetDescription(id));
+      return stringFromIntPtr(IxveNo2.ainet_ChannelsGetDescription(id));
     }
     
     static public bool ChannelsGetEnabled(string id)
